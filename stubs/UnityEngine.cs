@@ -139,6 +139,8 @@ namespace UnityEngine
         }
 
         public static Vector3Int RoundToInt(Vector3 v) => new Vector3Int(Mathf.RoundToInt(v.x), Mathf.RoundToInt(v.y), Mathf.RoundToInt(v.z));
+
+        public static Vector3Int FloorToInt(Vector3 v) => new Vector3Int(Mathf.FloorToInt(v.x), Mathf.FloorToInt(v.y), Mathf.FloorToInt(v.z));
     }
 
     public static class Mathf
@@ -151,6 +153,8 @@ namespace UnityEngine
 
         // Halves round to the even number, as the engine does.
         public static int RoundToInt(float f) => (int)MathF.Round(f);
+
+        public static int FloorToInt(float f) => (int)MathF.Floor(f);
     }
 
     public static class Random

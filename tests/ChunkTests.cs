@@ -46,3 +46,61 @@ public class ChunkTests
         Assert.True(volume > 0, "signed volume " + volume);
     }
 }
+
+public class ChunkEditTests
+{
+    [Fact]
+    public void DrawCubesRebuildsFromEditedValuesAndMaterials()
+    {
+        GameObject chunk = ChunkTests.StartChunk();
+        MCChunk mcChunk = chunk.GetComponent<MCChunk>();
+
+        // Emptying one interior point opens a small closed hole: 8 cubes with one triangle each.
+        mcChunk.ChangeVoxelValue(new Vector3Int(8, 4, 8), -1f);
+        mcChunk.SetBlockMaterial(new Vector3Int(8, 4, 8), 0);
+        mcChunk.DrawCubes();
+
+        Mesh mesh = chunk.GetComponent<MeshFilter>().sharedMesh;
+        Assert.Same(mesh, chunk.GetComponent<MeshCollider>().sharedMesh);
+        Assert.Equal(728 + 6, mesh.vertices.Length);
+        Assert.Equal(1452 + 8, Enumerable.Range(0, 3).Sum(i => mesh.GetTriangles(i).Length / 3));
+        // Only the cube whose minimum corner is the painted cell goes to submesh 0; the 7 others
+        // keep their interior materials.
+        Vector3 low = new Vector3(7, 3, 7);
+        Vector3 high = new Vector3(9, 5, 9);
+        Assert.Equal(1, CountIn(mesh, 0, new Vector3(8, 4, 8), high));
+        Assert.Equal(1, CountIn(mesh, 0, low, high));
+        Assert.Equal(7, CountIn(mesh, 1, low, high) + CountIn(mesh, 2, low, high));
+    }
+
+    [Fact]
+    public void EditsClampTheValueIntoZeroToOneAndThePositionIntoTheChunk()
+    {
+        MCChunk mcChunk = ChunkTests.StartChunk().GetComponent<MCChunk>();
+
+        mcChunk.SetVoxelValue(new Vector3Int(3, 3, 3), 5f);
+        Assert.Equal(1f, mcChunk.GetVoxelValue(new Vector3Int(3, 3, 3)));
+        mcChunk.ChangeVoxelValue(new Vector3Int(3, 3, 3), -5f);
+        Assert.Equal(0f, mcChunk.GetVoxelValue(new Vector3Int(3, 3, 3)));
+
+        mcChunk.SetVoxelValue(new Vector3Int(-3, 4, 20), 0.7f);
+        Assert.Equal(0.7f, mcChunk.GetVoxelValue(new Vector3Int(0, 4, 15)));
+        Assert.Equal(0.7f, mcChunk.GetVoxelValue(new Vector3Int(-1, 4, 99)));
+    }
+
+    // Triangles of a submesh whose centre lies strictly between min and max.
+    internal static int CountIn(Mesh mesh, int submesh, Vector3 min, Vector3 max)
+    {
+        int[] t = mesh.GetTriangles(submesh);
+        int count = 0;
+        for (int i = 0; i < t.Length; i += 3)
+        {
+            Vector3 c = (mesh.vertices[t[i]] + mesh.vertices[t[i + 1]] + mesh.vertices[t[i + 2]]) * (1f / 3);
+            if (c.x > min.x && c.y > min.y && c.z > min.z && c.x < max.x && c.y < max.y && c.z < max.z)
+            {
+                count++;
+            }
+        }
+        return count;
+    }
+}

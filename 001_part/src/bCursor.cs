@@ -78,14 +78,12 @@ public class bCursor : MonoBehaviour
         //update block material
         if (Input.GetKeyDown(KeyCode.Alpha0))
         {
-            // RoundToInt of a .5 position rounds to even, so this can pick the cell next to the
-            // one the cursor sits in.
-            mcScript.SetBlockMaterial(Vector3Int.RoundToInt(pos), 0);
+            mcScript.SetBlockMaterial(Vector3Int.FloorToInt(pos), 0);
             mcScript.DrawCubes();
         }
         if (Input.GetKeyDown(KeyCode.Alpha1))
         {
-            mcScript.SetBlockMaterial(Vector3Int.RoundToInt(pos), 1);
+            mcScript.SetBlockMaterial(Vector3Int.FloorToInt(pos), 1);
             mcScript.DrawCubes();
         }
     }
