@@ -69,7 +69,6 @@ public class PlaneManager : MonoBehaviour
     void Update()
     {
 
-        // needsUpdate is never reset, so after the first change a new job runs every frame.
         if (height != oldHeight || scale != oldScale) // if we detect a change in either, start an update cycle.
         {
             needsUpdate = true;
@@ -89,6 +88,7 @@ public class PlaneManager : MonoBehaviour
             FinishUpdateMesh();
             oldHeight = height;
             oldScale = scale;
+            needsUpdate = false;
         }
     }
 
