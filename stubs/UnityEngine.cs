@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Reflection;
 using Unity.Collections;
 
@@ -61,12 +62,12 @@ namespace UnityEngine
         // Calls the named method, private ones too, on each MonoBehaviour that has it.
         public void SendMessage(string methodName)
         {
-            foreach (Component component in components.ToArray())
+            foreach (MonoBehaviour behaviour in components.OfType<MonoBehaviour>().ToArray())
             {
-                MethodInfo method = component.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes);
-                if (component is MonoBehaviour && method != null)
+                MethodInfo method = behaviour.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes);
+                if (method != null)
                 {
-                    method.Invoke(component, BindingFlags.DoNotWrapExceptions, null, null, null);
+                    method.Invoke(behaviour, BindingFlags.DoNotWrapExceptions, null, null, null);
                 }
             }
         }
