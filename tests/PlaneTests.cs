@@ -1,4 +1,3 @@
-using System.Linq;
 using Unity.Mathematics;
 using UnityEngine;
 using Xunit;
