@@ -10,7 +10,29 @@ using Unity.Collections;
 
 namespace UnityEngine
 {
-    public class Component
+    // As in Unity, a destroyed object compares equal to null.
+    public class Object
+    {
+        private bool destroyed;
+
+        public static void Destroy(Object obj)
+        {
+            if (obj is not null)
+            {
+                obj.destroyed = true;
+            }
+        }
+
+        public static bool operator ==(Object a, Object b) => a is null || a.destroyed ? b is null || b.destroyed : ReferenceEquals(a, b);
+
+        public static bool operator !=(Object a, Object b) => !(a == b);
+
+        public override bool Equals(object other) => base.Equals(other);
+
+        public override int GetHashCode() => base.GetHashCode();
+    }
+
+    public class Component : Object
     {
         public GameObject gameObject;
 
@@ -219,7 +241,7 @@ namespace UnityEngine
         public Mesh sharedMesh;
     }
 
-    public class Mesh
+    public class Mesh : Object
     {
         private int[][] submeshes = { new int[0] };
 

@@ -54,6 +54,7 @@ public class ChunkEditTests
     {
         GameObject chunk = ChunkTests.StartChunk();
         MCChunk mcChunk = chunk.GetComponent<MCChunk>();
+        Mesh first = chunk.GetComponent<MeshFilter>().sharedMesh;
 
         // Emptying one interior point opens a small closed hole: 8 cubes with one triangle each.
         mcChunk.ChangeVoxelValue(new Vector3Int(8, 4, 8), -1f);
@@ -61,6 +62,7 @@ public class ChunkEditTests
         mcChunk.DrawCubes();
 
         Mesh mesh = chunk.GetComponent<MeshFilter>().sharedMesh;
+        Assert.True(first == null, "the previous mesh is destroyed");
         Assert.Same(mesh, chunk.GetComponent<MeshCollider>().sharedMesh);
         Assert.Equal(728 + 6, mesh.vertices.Length);
         Assert.Equal(1452 + 8, Enumerable.Range(0, 3).Sum(i => mesh.GetTriangles(i).Length / 3));

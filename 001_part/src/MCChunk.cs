@@ -113,6 +113,10 @@ public class MCChunk : MonoBehaviour
 
         float starttime = Time.realtimeSinceStartup; //start timer.
 
+        if (mesh != null)
+        {
+            Destroy(mesh); //free the previous rebuild's mesh
+        }
         mesh = new Mesh(); //instantiate new mesh
         mesh.subMeshCount = materialSize; //divide our mesh into the number of submeshes as our material array.
 
