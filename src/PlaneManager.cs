@@ -19,8 +19,8 @@ public class PlaneManager : MonoBehaviour
     NativeArray<Vector3> planeVertices;
     Mesh planeMesh;
 
-    GenerateNoise2DJob testJob;
-    JobHandle testJobHandle;
+    GenerateNoise2DJob noiseJob;
+    JobHandle noiseJobHandle;
 
     float oldHeight;
     float oldScale;
@@ -42,7 +42,7 @@ public class PlaneManager : MonoBehaviour
 
     private void StartUpdateMesh() //this is the prepwork for the update cycle
     {
-        testJob = new GenerateNoise2DJob() //init new struct
+        noiseJob = new GenerateNoise2DJob() //init new struct
         {
             vertices = planeVertices,
             scale = scale,
@@ -50,7 +50,7 @@ public class PlaneManager : MonoBehaviour
         };
 
         //by calling schedule, we create a ton of "slim threads" that don't get carried over to the next frame 
-        testJobHandle = testJob.Schedule(planeVertices.Length, 1); //first param is count (how much do you want to do) second is batchcount (how much per divided execution of count)
+        noiseJobHandle = noiseJob.Schedule(planeVertices.Length, 1); //first param is count (how much do you want to do) second is batchcount (how much per divided execution of count)
         //multithreading works by giving the scheduler a big batch of commands and it manages the threads itself
     }
 
@@ -58,9 +58,9 @@ public class PlaneManager : MonoBehaviour
     {
         // Complete must run before the vertices are read on the main thread; this is also why the
         // job is scheduled in Update and collected in LateUpdate.
-        testJobHandle.Complete(); //rendevous with the jobs, finish calculations
+        noiseJobHandle.Complete(); //rendevous with the jobs, finish calculations
 
-        planeMesh.SetVertices(testJob.vertices);
+        planeMesh.SetVertices(noiseJob.vertices);
         planeMesh.RecalculateNormals();
 
         GetComponent<MeshCollider>().sharedMesh = planeMesh;
