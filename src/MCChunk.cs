@@ -134,9 +134,7 @@ public class MCChunk : MonoBehaviour
         // isoLevel.
         Vector3 InterpolateVerts(Vector3 p1, Vector3 p2, float value0, float value1)
         {
-            float scalar = 0.5f;
-
-            scalar = (isoLevel - value0) / (value1 - value0);
+            float scalar = (isoLevel - value0) / (value1 - value0);
 
             return Vector3.Lerp(p1, p2, scalar);
             
